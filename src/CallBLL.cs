@@ -783,9 +783,9 @@ namespace NORTATRO.HWG.Server.CallInterface
                     if (Config.IsRoomAppointment(queue.DepartmentID) == 1)//诊室包含约号患者
                         lstWaitPati = GetQueueList(queue).Where(a => (a.StateID == (int)HQueueStatus.Arrived ||
                             a.StateID == (int)HQueueStatus.Appointment) && a.SerialNumber != queue.SerialNumber).ToList();
-                    // WaitPati is never filled from lstWaitPati, so NextPati is set only if the
-                    // model already starts with waiting patients. WaitPati is then cleared so it
-                    // is left out of the serialised JSON.
+                    // WaitPati is filled from lstWaitPati and NextPati is the first waiting
+                    // patient. WaitPati is then cleared so it is left out of the serialised JSON.
+                    callQueue.WaitPati = lstWaitPati.Select(a => new Patient { PatiName = a.PatiInfoName, PatiQueueNo = a.PrintQueueNO }).ToList();
                     if (callQueue.WaitPati != null && callQueue.WaitPati.Count() > 0)
                     {
                         callQueue.NextPati.PatiName = callQueue.WaitPati[0].PatiName;
