@@ -186,12 +186,12 @@ namespace NORTATRO.HWG.Server.CallInterface
                 //当前服务端口是否被其他程序占用？
                 if (!PortInUse(CallSocket.tcpPort))
                 {
-                    // Set before Bind, so the flag is already true even if Bind then throws.
-                    IsPortInUse = true;
                     //设置Publisher模式发送队列的水位线超过多少之后，type of send and receive actions becomes blocking
                     pubSocket.Options.SendHighWatermark = int.MaxValue;
                     //绑定PubSocket对象到一个终结点EndPoint上，以便能向订阅者发送消息
                     pubSocket.Bind(string.Format("tcp://{0}:{1}", TcpIP, TcpPort));
+                    // Set only after Bind succeeds, so a failed bind is tried again on the next send.
+                    IsPortInUse = true;
                     Log.Debug("安卓新呼叫机制绑定的tcp：" + string.Format("tcp://{0}:{1}", TcpIP, TcpPort));
                     //PublisherSocket Wiki：https://github.com/zeromq/netmq/wiki/PublisherSocket
                     System.Threading.Thread.Sleep(500);
