@@ -192,10 +192,12 @@ namespace NORTATRO.HWG.Server.CallInterface
                     }
 
                     // toDevices is cleared before the second serialisation, so the alarm, nurse
-                    // station and monitor screens never get the screen list.
+                    // station and monitor screens never get the screen list. Surgery departments
+                    // keep the schedule JSON for their SurgeryDocTerminal screens.
                     callQueue.toDevices = null;
                     //呼叫报警终端、护士站、监控屏传输信息             
-                    QueueInfo = new JavaScriptSerializer().Serialize(callQueue);
+                    if (!Config.SurgerySetup(queue.DepartmentID))
+                        QueueInfo = new JavaScriptSerializer().Serialize(callQueue);
                     if (callterm.Terminal1.Where(a => a.DeviceCode == "1").ToList().Count() > 0)
                     {
                         int rmCall = Config.IsRoomCall(queue.DepartmentID);
