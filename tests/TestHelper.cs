@@ -67,8 +67,8 @@ namespace NORTATRO.HWG.Server.CallInterface.Tests
         {
             Exec("insert into queue (serialnumber, departmentid, roomid, callroomid, doctorid, calldoctorid, patiinfoname, printqueueno, " +
                 "rsrctypeid, queueordertype, stateid, isordinary, note, treatmentbegintime) values " +
-                "(@p0, @p1, @p2, @p2, @p3, @p3, @p4, @p5, 'R', @p6, @p7, @p8, @p9, @p10)",
-                serial, deptId, roomId, doctorId, name, queueNo, type, (int)state, isOrdinary, "请稍候", beginTime);
+                "(@p0, @p1, @p2, @p2, @p3, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11)",
+                serial, deptId, roomId, doctorId, name, queueNo, "R", type, (int)state, isOrdinary, "请稍候", beginTime);
             QueueDAL dal = new QueueDAL();
             return (isOrdinary == 0 ? dal.GetQueueByDoctorID(doctorId, deptId) : dal.GetOrdinaryQueueByDepId(deptId)).Single(q => q.SerialNumber == serial);
         }
