@@ -129,8 +129,9 @@ namespace NORTATRO.HWG.Server.CallInterface
                     {
                         // The general screens get CallContent text with the patient name cleared.
                         // The room screens above already got QueueInfo, which was serialised with
-                        // the name still in it.
-                        callQueue.CallPati.PatiName = "";//综合呼叫不呼叫病人姓名
+                        // the name still in it. Operations other than a call carry no patient.
+                        if (callQueue.CallPati != null)
+                            callQueue.CallPati.PatiName = "";//综合呼叫不呼叫病人姓名
                         QueueInfo = new JavaScriptSerializer().Serialize(callQueue);
                         foreach (Terminal term in callterm.Terminal2)
                         {
@@ -768,8 +769,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                     if (opType == OperationType.SETCALL || opType == OperationType.SETALERT)
                     {
                         // SETCALL and SETALERT carry the called patient. For any other operation
-                        // CallPati is set to null, so later code that sets CallPati.PatiName will
-                        // throw.
+                        // CallPati is set to null.
                         callQueue.CallPati.PatiName = queue.PatiInfoName;
                         callQueue.CallPati.PatiQueueNo = queue.PrintQueueNO;
                     }

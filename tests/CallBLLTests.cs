@@ -117,6 +117,9 @@ namespace NORTATRO.HWG.Server.CallInterface.Tests
             Assert.Equal("请E001号赵六到1取药", com[1].CallJson6);
             Assert.All(com, c => Assert.Equal("07", c.CallJson7));
             Assert.Equal(new[] { "LED1", "LED2" }, LedMessages().Select(m => m.deviceId));
+
+            // A stop-room call carries no patient, so there is no name to clear for the general screen.
+            Assert.Equal(new[] { "PT1:" + PharmacyCall, "PG1:" + NoView }, Targets(new CallBLL().Call(queue, OperationType.SETSTOPROOM, false)));
         }
 
         [Fact]
