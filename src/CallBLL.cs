@@ -425,9 +425,10 @@ namespace NORTATRO.HWG.Server.CallInterface
                     {
                         if (result.Second.ToString() != term.DeviceId)
                         {
-                            // GetTerminalByDeviceID may return null here, and that null then goes
-                            // into Terminal2, which later code reads by DeviceCode.
-                            callterm.Terminal2.Add(termdal.GetTerminalByDeviceID(result.Second.ToString()));
+                            // A paired ID with no terminal record is left out, as later code reads
+                            // Terminal2 by DeviceCode and DeviceId.
+                            Terminal linked = termdal.GetTerminalByDeviceID(result.Second.ToString());
+                            if (linked != null) callterm.Terminal2.Add(linked);
                         }
                     }
                 }
@@ -468,7 +469,9 @@ namespace NORTATRO.HWG.Server.CallInterface
                     {
                         if (result.Second.ToString() != term.DeviceId)
                         {
-                            callterm.Terminal2.Add(termdal.GetTerminalByDeviceID(result.Second.ToString()));
+                            // A paired ID with no terminal record is left out.
+                            Terminal linked = termdal.GetTerminalByDeviceID(result.Second.ToString());
+                            if (linked != null) callterm.Terminal2.Add(linked);
                         }
                     }
                 }
@@ -498,7 +501,9 @@ namespace NORTATRO.HWG.Server.CallInterface
                         //去重
                         if (terminal.Where(a => a.DeviceId == rsponse.Second.ToString()).ToList().Count() == 0)
                         {
-                            terminal.Add(termdal.GetTerminalByDeviceID(rsponse.Second.ToString()));
+                            // A paired ID with no terminal record is left out.
+                            Terminal linked = termdal.GetTerminalByDeviceID(rsponse.Second.ToString());
+                            if (linked != null) terminal.Add(linked);
                         }
                     }
                     else
@@ -533,13 +538,14 @@ namespace NORTATRO.HWG.Server.CallInterface
                     var result = JsonHelper.DeserializeObject<ResponseModel>(ser.FindSyncMedicalPlayersByDeviceId(term.DeviceId));
                     if (Convert.ToBoolean(result.First))
                     {
-                        Terminals.Add(termdal.GetTerminalByDeviceID(result.Second.ToString()));
+                        Terminal linked = termdal.GetTerminalByDeviceID(result.Second.ToString());
+                        if (linked != null) Terminals.Add(linked);
                     }
                     else
                     {
                         Terminal termOldMsg = termdal.GetTerminalByDeviceID(term.DeviceId);
-                        // Unpaired devices are added only if a terminal record exists for them.
-                        // Paired IDs are added without that check.
+                        // Paired and unpaired devices are added only if a terminal record exists
+                        // for them.
                         if (termOldMsg != null)
                         {
                             Terminals.Add(termdal.GetTerminalByDeviceID(term.DeviceId));

@@ -70,11 +70,13 @@ namespace NORTATRO.HWG.Server.CallInterface.Tests
             Assert.Equal("A002", room.NextPati.PatiQueueNo);
         }
 
-        [Fact]
-        public void Call_DevicePairedWithItselfIsNoGeneralScreen_SoQueueScreensGetQueueView()
+        [Theory]
+        [InlineData("T1")]
+        [InlineData("GX")]
+        public void Call_DevicePairedWithItselfOrAnUnknownDeviceHasNoGeneralScreen_SoQueueScreensGetQueueView(string pairedId)
         {
             Queue queue = SetUpRoom();
-            MediaService.Pair("T1", "T1");
+            MediaService.Pair("T1", pairedId);
 
             List<CallOrderJson> com = new CallBLL().Call(queue, OperationType.SETCALL, true);
 
@@ -130,6 +132,7 @@ namespace NORTATRO.HWG.Server.CallInterface.Tests
             TestHelper.Terminal("ST1", "1", "SR1", "SU");
             TestHelper.Terminal("ST2", "2", "SR1", "SU");
             TestHelper.Terminal("ST3", "3", "SR1", "SU");
+            MediaService.Pair("ST3", "GX");
             TestHelper.Exec("insert into operationschedule (serialnumber, operationroom, patientname, operationname) values (@p0, @p1, @p2, @p3)",
                 "SS1", "OR-1", "陈七", "阑尾切除术");
             Queue queue = TestHelper.Queue("SS1", "SU", "SR1", "陈七", "S001", "A", HQueueStatus.Call);
@@ -180,8 +183,10 @@ namespace NORTATRO.HWG.Server.CallInterface.Tests
             TestHelper.Terminal("T1", "1", "R1", "D1");
             TestHelper.Terminal("T5", "1", "R5", "D2");
             TestHelper.Terminal("T6", "1", "R6", "D2");
+            TestHelper.Terminal("T7", "1", "R7", "D2");
             MediaService.Pair("T1", "G1");
             MediaService.Pair("T5", "G1");
+            MediaService.Pair("T7", "GX");
 
             new CallBLL().RemindCall(new VoicePlaybackModel { IsNurseCall = 1, CallNurseID = "N1", CallStr = "请按时就诊" });
 
@@ -196,7 +201,9 @@ namespace NORTATRO.HWG.Server.CallInterface.Tests
             TestHelper.Terminal("T1", "1", "R1", "D1");
             TestHelper.Terminal("T2", "2", "R1", "D1");
             TestHelper.Terminal("G1", "2", null, "D1");
+            TestHelper.Terminal("T3", "1", "R1", "D1");
             MediaService.Pair("T1", "G1");
+            MediaService.Pair("T3", "GX");
 
             new CallBLL().RemindCall(new VoicePlaybackModel { IsNurseCall = 0, CallRoomID = "R1", CallDepID = "D1", CallStr = "请按时就诊" });
 
