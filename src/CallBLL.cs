@@ -843,8 +843,6 @@ namespace NORTATRO.HWG.Server.CallInterface
 
         private static Dictionary<string, string> dicTestQueue = new Dictionary<string, string>();
         private static object Lock1 = new object();
-        private static object Lock2 = new object();
-        private static object Lock3 = new object();
         private static bool isAddTask = true;
 
 
@@ -859,6 +857,7 @@ namespace NORTATRO.HWG.Server.CallInterface
         /// <param name="data"></param>
         public void HwgSendExchangeQueueType(string deviceId, int exchangeQueueType, int VersionCode, int iscall, int CallTimes, string data)
         {
+            bool startTask;
             lock (Lock1)
             {
                 // Queued work is keyed by all six values joined with '$', so an identical request
@@ -870,24 +869,31 @@ namespace NORTATRO.HWG.Server.CallInterface
                     dicTestQueue.Add(temp, "");
                 }
 
+                // Only one drain task runs at a time: the first caller starts it and later callers
+                // just add keys for it to pick up. The flag, like the dictionary, is only used
+                // under Lock1.
+                startTask = isAddTask;
+                isAddTask = false;
             }
 
-            // Only one drain task runs at a time: the first caller starts it and later callers
-            // just add keys for it to pick up. The flag is read and set outside any lock, so two
-            // callers arriving together can each start a task.
-            if (isAddTask)
+            if (startTask)
             {
-                isAddTask = false;
                 Task.Factory.StartNew(() =>
                 {
                     try
                     {
                         // The loop keeps sending until the dictionary is empty, so keys added
-                        // while it runs are sent by the same task. Count and First() are read here
-                        // without taking Lock1.
-                        while (dicTestQueue.Count > 0)
+                        // while it runs are sent by the same task. The flag is reset in the same
+                        // lock that finds the dictionary empty, so a key added as the loop ends
+                        // starts a new task.
+                        while (true)
                         {
-                            var dataTemp = dicTestQueue.First().Key;
+                            string dataTemp;
+                            lock (Lock1)
+                            {
+                                if (dicTestQueue.Count == 0) { isAddTask = true; break; }
+                                dataTemp = dicTestQueue.First().Key;
+                            }
                             // Split yields six parts only when data holds no '$'. Any extra '$'
                             // leaves the tail of data out of tempArr[5].
                             var tempArr = dataTemp.Split('$');
@@ -898,13 +904,20 @@ namespace NORTATRO.HWG.Server.CallInterface
                             var CallTimesTemp = int.Parse(tempArr[4]);
                             var dataTempDispose = tempArr[5];
 
-                            ser.SendExchangeQueueType(deviceIdTemp, exchangeQueueTypeTemp, VersionCodeTemp, iscallTemp, CallTimesTemp, dataTempDispose);
-                            Log.Debug("SendExchangeQueueType()推送数据,dataTemp:" + dataTempDispose);
-                            lock (Lock2)
+                            try
                             {
-                                // The key is removed only after the send returns. If the send
-                                // throws, the catch below clears every pending key, so queued
-                                // commands for other devices are dropped as well.
+                                ser.SendExchangeQueueType(deviceIdTemp, exchangeQueueTypeTemp, VersionCodeTemp, iscallTemp, CallTimesTemp, dataTempDispose);
+                                Log.Debug("SendExchangeQueueType()推送数据,dataTemp:" + dataTempDispose);
+                            }
+                            catch (Exception ex)
+                            {
+                                // A failed send is logged and only its own key is dropped, so the
+                                // commands queued for other devices are still sent.
+                                Log.Error("SendExchangeQueueType()推送失败,deviceId:" + deviceIdTemp + ",dataTemp:" + dataTempDispose + "," + ex.ToString());
+                            }
+                            lock (Lock1)
+                            {
+                                // The key is removed only after the send returns.
                                 dicTestQueue.Remove(dataTemp);
                             }
 
@@ -912,16 +925,13 @@ namespace NORTATRO.HWG.Server.CallInterface
                     }
                     catch
                     {
-                        lock (Lock3)
+                        // Any other failure clears every pending key and lets the next call start
+                        // a new drain task.
+                        lock (Lock1)
                         {
                             dicTestQueue.Clear();
+                            isAddTask = true;
                         }
-                    }
-                    finally
-                    {
-                        // Resetting the flag in finally lets the next call start a new drain task
-                        // whether this one ended normally or failed.
-                        isAddTask = true;
                     }
 
 

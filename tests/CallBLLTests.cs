@@ -228,10 +228,9 @@ namespace NORTATRO.HWG.Server.CallInterface.Tests
         public void HwgSendExchangeQueueType_SendsAnIdenticalRequestOnce()
         {
             CallBLL bll = new CallBLL();
-            // Holding the lock under which a sent request is removed keeps the first request waiting
-            // while the others arrive.
-            object removeLock = typeof(CallBLL).GetField("Lock2", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            lock (removeLock)
+            // Holding the queue's lock keeps the first request waiting while the others arrive.
+            object queueLock = typeof(CallBLL).GetField("Lock1", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            lock (queueLock)
             {
                 bll.HwgSendExchangeQueueType("T1", 2, 1, 1, 3, "x");
                 bll.HwgSendExchangeQueueType("T1", 2, 1, 1, 3, "x");
