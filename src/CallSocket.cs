@@ -73,10 +73,12 @@ namespace NORTATRO.HWG.Server.CallInterface
 
                             Thread.Sleep(60000);
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
-                            // A failure ends the test loop, because rethrowing leaves the thread.
-                            throw;
+                            // A failure is logged and ends the test loop; an exception left
+                            // unhandled on this thread would end the whole process.
+                            Log.Error("安卓新呼叫机制测试信息发送异常，停止发送测试信息：" + ex.ToString());
+                            return;
                         }
                     }
                 });
@@ -140,26 +142,32 @@ namespace NORTATRO.HWG.Server.CallInterface
             // frames on the shared socket.
             if (Monitor.TryEnter(_LockNetMQSend, millisecondsTimeout))
             {
-                string Is_Valid = MSValidate.GetValidate();
-                // When validation returns "0" the message is dropped after logging, but the method
-                // still returns true, so callers cannot tell it was not sent.
-                if (Is_Valid == "0")
+                try
                 {
-                    Log.Error("信发的注册授权已到期，请及时维护！");
+                    string Is_Valid = MSValidate.GetValidate();
+                    // When validation returns "0" the message is dropped after logging, but the method
+                    // still returns true, so callers cannot tell it was not sent.
+                    if (Is_Valid == "0")
+                    {
+                        Log.Error("信发的注册授权已到期，请及时维护！");
+                    }
+                    else
+                    {
+                        // Topic goes in the first frame and the body in the second, so subscribers
+                        // filter on the topic frame alone.
+                        pubSocket.SendMoreFrame(TopicID).SendFrame(TopicStr);
+                    }
+                    // The lock is held 1 ms after sending so the next sender does not go out before
+                    // this frame pair is flushed.
+                    System.Threading.Thread.Sleep(1);//经验：1毫秒可以保证消息发送完成
+                    return true;
                 }
-                else
+                finally
                 {
-                    // Topic goes in the first frame and the body in the second, so subscribers
-                    // filter on the topic frame alone.
-                    pubSocket.SendMoreFrame(TopicID).SendFrame(TopicStr);
+                    // Released in finally, so a validation or send that throws still frees the
+                    // lock for later senders.
+                    Monitor.Exit(_LockNetMQSend);
                 }
-                // The lock is held 1 ms after sending so the next sender does not go out before
-                // this frame pair is flushed.
-                System.Threading.Thread.Sleep(1);//经验：1毫秒可以保证消息发送完成
-                // Exit is only reached when nothing above throws, so an exception here leaves the
-                // lock held and later senders hit the 3000 ms timeout.
-                Monitor.Exit(_LockNetMQSend);
-                return true;
             }
             else
             {
