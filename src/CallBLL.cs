@@ -548,7 +548,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                         // for them.
                         if (termOldMsg != null)
                         {
-                            Terminals.Add(termdal.GetTerminalByDeviceID(term.DeviceId));
+                            Terminals.Add(termOldMsg);
                         }
 
                     }
