@@ -62,7 +62,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                 }
                 
                 //呼叫从屏与专属app终端均不存在
-                if (callterm.Terminal1.Count() == 0 && callterm.Terminal2.Count() == 0)
+                if (callterm.RoomTerminals.Count() == 0 && callterm.GeneralTerminals.Count() == 0)
                 {
                     //确保仅led触发呼叫时，也能记录呼叫日志
                     RoomDAL room = new RoomDAL();
@@ -97,11 +97,11 @@ namespace NORTATRO.HWG.Server.CallInterface
                     callQueue.RoomId = room1.RoomID;
                     callQueue.RoomName = room1.RoomName;
                     //呼叫从屏终端处理
-                    if (callterm.Terminal2.Count() > 0)
+                    if (callterm.GeneralTerminals.Count() > 0)
                     {
-                        for (int i = 0; i < callterm.Terminal1.Count(); i++)
+                        for (int i = 0; i < callterm.RoomTerminals.Count(); i++)
                         {
-                            callQueue.toDevices.Add(callterm.Terminal1[i].DeviceId);
+                            callQueue.toDevices.Add(callterm.RoomTerminals[i].DeviceId);
                         }
                     }
                     if (callQueue.toDevices.Count() == 0)
@@ -120,12 +120,12 @@ namespace NORTATRO.HWG.Server.CallInterface
                     //房间呼叫信息
                     int IsrmCall = Config.IsRoomCall(queue.DepartmentID);
                     int rmCallCount= Config.RoomCallCount(queue.DepartmentID);
-                    foreach (Terminal term in callterm.Terminal1)
+                    foreach (Terminal term in callterm.RoomTerminals)
                     {
                         com.Add(new CallOrderJson(term.DeviceId, ((int)HWGWorkViewType.PharmacyCall).ToString(), "1", IsrmCall.ToString(), rmCallCount.ToString(), QueueInfo, room1.LEDRoomNo, ipType));
                     }
                     //综合呼叫信息
-                    if (callterm.Terminal2.Count() > 0)
+                    if (callterm.GeneralTerminals.Count() > 0)
                     {
                         // The general screens get CallContent text with the patient name cleared.
                         // The room screens above already got QueueInfo, which was serialised with
@@ -133,7 +133,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                         if (callQueue.CallPati != null)
                             callQueue.CallPati.PatiName = "";//综合呼叫不呼叫病人姓名
                         QueueInfo = new JavaScriptSerializer().Serialize(callQueue);
-                        foreach (Terminal term in callterm.Terminal2)
+                        foreach (Terminal term in callterm.GeneralTerminals)
                         {
                             com.Add(new CallOrderJson(term.DeviceId, ((int)HWGWorkViewType.none).ToString(), "1", IsrmCall.ToString(), rmCallCount.ToString(), callQueue.CallContent, room1.LEDRoomNo, ipType));
                         }
@@ -152,7 +152,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                     int isrmCall = Config.IsComprehensiveCall(queue.DepartmentID);
                     int rmCallCount = Config.ComprehensiveCallCount(queue.DepartmentID);
                     //综合呼叫信息
-                    if (callterm.Terminal2.Count() > 0)
+                    if (callterm.GeneralTerminals.Count() > 0)
                     {
                         string viewType = string.Empty;
                         if (Config.SurgerySetup(queue.DepartmentID))
@@ -163,9 +163,9 @@ namespace NORTATRO.HWG.Server.CallInterface
                         {
                             // The device code of the first linked general screen picks the view
                             // type for the whole command: "1" gives RoomCall and anything else
-                            // gives QueueType. Only Terminal2[0] is sent a command, even when more
-                            // are linked.
-                            if (callterm.Terminal2[0].DeviceCode == "1")
+                            // gives QueueType. Only GeneralTerminals[0] is sent a command, even
+                            // when more are linked.
+                            if (callterm.GeneralTerminals[0].DeviceCode == "1")
                             {
                                 viewType = ((int)HWGWorkViewType.RoomCall).ToString();
                             }
@@ -174,16 +174,16 @@ namespace NORTATRO.HWG.Server.CallInterface
                                 viewType = ((int)HWGWorkViewType.QueueType).ToString();
                             }
                         }
-                        com.Add(new CallOrderJson(callterm.Terminal2[0].DeviceId, viewType, "1", isrmCall.ToString(), rmCallCount.ToString(), QueueInfo, room1.LEDRoomNo, ipType));
+                        com.Add(new CallOrderJson(callterm.GeneralTerminals[0].DeviceId, viewType, "1", isrmCall.ToString(), rmCallCount.ToString(), QueueInfo, room1.LEDRoomNo, ipType));
                     }
-                    //从屏关联综呼终端：当前的terminal2实际为呼叫从屏，text字段为从屏关联的综合呼终端ID使用时根据从屏ID查询text字段则为综呼终端ID  ADD 8.6.5
+                    //从屏关联综呼终端：当前的GeneralTerminals实际为呼叫从屏，text字段为从屏关联的综合呼终端ID使用时根据从屏ID查询text字段则为综呼终端ID  ADD 8.6.5
                     else
                     {
                         // When no general screen is linked, room screens with device code "2" act
                         // as general screens and get the queue view.
-                        if (callterm.Terminal1.Where(a => a.DeviceCode == "2").ToList().Count() > 0)
+                        if (callterm.RoomTerminals.Where(a => a.DeviceCode == "2").ToList().Count() > 0)
                         {
-                            foreach (Terminal term in callterm.Terminal1.Where(a => a.DeviceCode == "2").ToList())
+                            foreach (Terminal term in callterm.RoomTerminals.Where(a => a.DeviceCode == "2").ToList())
                             {
                                 com.Add(new CallOrderJson(term.DeviceId,
                                     (Config.SurgerySetup(queue.DepartmentID)) ? ((int)HWGWorkViewType.SurgeryDocTerminal).ToString() : ((int)HWGWorkViewType.QueueType).ToString(),
@@ -199,11 +199,11 @@ namespace NORTATRO.HWG.Server.CallInterface
                     //呼叫报警终端、护士站、监控屏传输信息             
                     if (!Config.SurgerySetup(queue.DepartmentID))
                         QueueInfo = new JavaScriptSerializer().Serialize(callQueue);
-                    if (callterm.Terminal1.Where(a => a.DeviceCode == "1").ToList().Count() > 0)
+                    if (callterm.RoomTerminals.Where(a => a.DeviceCode == "1").ToList().Count() > 0)
                     {
                         int rmCall = Config.IsRoomCall(queue.DepartmentID);
                         int rmCallNum = Config.RoomCallCount(queue.DepartmentID);
-                        foreach (Terminal term in callterm.Terminal1.Where(a => a.DeviceCode == "1").ToList())
+                        foreach (Terminal term in callterm.RoomTerminals.Where(a => a.DeviceCode == "1").ToList())
                         {
                             com.Add(new CallOrderJson(term.DeviceId,
                                 (Config.SurgerySetup(queue.DepartmentID)) ? ((int)HWGWorkViewType.SurgeryDocTerminal).ToString() : ((int)HWGWorkViewType.RoomCall).ToString(),
@@ -240,7 +240,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                     callterm = GetCallTerminal(queue.CallRoomID);//根据呼叫诊室查找对应呼叫终端
                 }
                 // With no screens found, no pre-call commands are made and no room lookup is done.
-                if (callterm.Terminal1.Count() == 0 && callterm.Terminal2.Count() == 0)
+                if (callterm.RoomTerminals.Count() == 0 && callterm.GeneralTerminals.Count() == 0)
                 {
                     return com;
                 }
@@ -265,7 +265,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                         QueueInfo = new JavaScriptSerializer().Serialize(callQueue);
                     }
                     //综合预叫 文件大全播报（data参数）
-                    foreach (Terminal term in callterm.Terminal1.Where(a => a.DeviceCode == "2").ToList())
+                    foreach (Terminal term in callterm.RoomTerminals.Where(a => a.DeviceCode == "2").ToList())
                     {
                         // Pre-call commands always use ipType 3 and "1" for the version, is-call
                         // and call-count fields, whatever the department's call-count settings
@@ -273,7 +273,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                         com.Add(new CallOrderJson(term.DeviceId, Config.SurgerySetup(queue.DepartmentID) ? ((int)HWGWorkViewType.SurgeryDocTerminal).ToString() : ((int)HWGWorkViewType.QueueType).ToString(), "1", "1", "1", QueueInfo, room.LEDRoomNo, 3));
                     }
                    //综合预叫 文字播报（callcontent参数）
-                    foreach (Terminal term in callterm.Terminal2)
+                    foreach (Terminal term in callterm.GeneralTerminals)
                     {
                         com.Add(new CallOrderJson(term.DeviceId, ((int)HWGWorkViewType.none).ToString(), "1", "1", "1", callQueue.CallContent, room.LEDRoomNo, 3));
                     }
@@ -286,11 +286,11 @@ namespace NORTATRO.HWG.Server.CallInterface
                     // caller passed in, because Call is what sets it from the room record.
                     string roomContent = Config.CallWord(Config.PreCallWord(queue.DepartmentID), queue.PatiInfoName, queue.RoomName, queue.DoctorName, queue.PrintQueueNO,queue.RsrctypeID);
                     //生成的内容直接播放
-                    foreach (Terminal term in callterm.Terminal1.Where(a => a.DeviceCode == "1").ToList())
+                    foreach (Terminal term in callterm.RoomTerminals.Where(a => a.DeviceCode == "1").ToList())
                     {
                         com.Add(new CallOrderJson(term.DeviceId, ((int)HWGWorkViewType.none).ToString(), "1", "1", "1", roomContent, room.LEDRoomNo, 3));
                     }
-                    foreach (Terminal term in callterm.Terminal2)
+                    foreach (Terminal term in callterm.GeneralTerminals)
                     {
                         com.Add(new CallOrderJson(term.DeviceId, ((int)HWGWorkViewType.none).ToString(), "1", "1", "1", roomContent, room.LEDRoomNo, 3));
                     }
@@ -413,11 +413,11 @@ namespace NORTATRO.HWG.Server.CallInterface
                 TerminalDAL termdal = new TerminalDAL();
                 foreach (Terminal term in termdal.GetTerminalByRoomID(RoomId))
                 {
-                    callterm.Terminal1.Add(term);
+                    callterm.RoomTerminals.Add(term);
 
                     // The web service says whether this device is paired with another one. If the
                     // paired ID differs from this device, that device is a linked general screen
-                    // and goes into Terminal2. A device paired with itself is left out.
+                    // and goes into GeneralTerminals. A device paired with itself is left out.
                     var result = JsonHelper.DeserializeObject<ResponseModel>(ser.FindSyncMedicalPlayersByDeviceId(term.DeviceId));
                     // result.First must convert to a boolean. A null or unexpected value makes
                     // Convert.ToBoolean return false or throw.
@@ -426,9 +426,9 @@ namespace NORTATRO.HWG.Server.CallInterface
                         if (result.Second.ToString() != term.DeviceId)
                         {
                             // A paired ID with no terminal record is left out, as later code reads
-                            // Terminal2 by DeviceCode and DeviceId.
+                            // GeneralTerminals by DeviceCode and DeviceId.
                             Terminal linked = termdal.GetTerminalByDeviceID(result.Second.ToString());
-                            if (linked != null) callterm.Terminal2.Add(linked);
+                            if (linked != null) callterm.GeneralTerminals.Add(linked);
                         }
                     }
                 }
@@ -462,7 +462,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                 TerminalDAL termdal = new TerminalDAL();
                 foreach (Terminal term in termdal.GetTerminalByRoomID(RoomId, DeviceCode))
                 {
-                    callterm.Terminal1.Add(term);
+                    callterm.RoomTerminals.Add(term);
 
                     var result = JsonHelper.DeserializeObject<ResponseModel>(ser.FindSyncMedicalPlayersByDeviceId(term.DeviceId));
                     if (Convert.ToBoolean(result.First))
@@ -471,7 +471,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                         {
                             // A paired ID with no terminal record is left out.
                             Terminal linked = termdal.GetTerminalByDeviceID(result.Second.ToString());
-                            if (linked != null) callterm.Terminal2.Add(linked);
+                            if (linked != null) callterm.GeneralTerminals.Add(linked);
                         }
                     }
                 }

@@ -56,11 +56,11 @@ namespace NORTATRO.HWG.Server.CallInterface.CallInterfaceHelpModel
     }
 
     /// <summary>
-    /// 呼叫终端集合：Terminal1 诊室内的终端，Terminal2 与之关联的综合屏
+    /// 呼叫终端集合：RoomTerminals 诊室内的终端，GeneralTerminals 与之关联的综合屏
     /// </summary>
     public class CallTerminal
     {
-        public List<Terminal> Terminal1 { get; set; } = new List<Terminal>();
-        public List<Terminal> Terminal2 { get; set; } = new List<Terminal>();
+        public List<Terminal> RoomTerminals { get; set; } = new List<Terminal>();
+        public List<Terminal> GeneralTerminals { get; set; } = new List<Terminal>();
     }
 }
