@@ -841,8 +841,8 @@ namespace NORTATRO.HWG.Server.CallInterface
 
         #region AndroidReadylnfection
 
-        private static Dictionary<string, string> dicTestQueue = new Dictionary<string, string>();
-        private static object Lock1 = new object();
+        private static Dictionary<string, string> exchangeQueue = new Dictionary<string, string>();
+        private static object exchangeQueueLock = new object();
         private static bool isAddTask = true;
 
 
@@ -858,20 +858,20 @@ namespace NORTATRO.HWG.Server.CallInterface
         public void HwgSendExchangeQueueType(string deviceId, int exchangeQueueType, int VersionCode, int iscall, int CallTimes, string data)
         {
             bool startTask;
-            lock (Lock1)
+            lock (exchangeQueueLock)
             {
                 // Queued work is keyed by all six values joined with '$', so an identical request
                 // already waiting is dropped rather than sent twice. A '$' inside deviceId or data
                 // would shift the fields when the key is split again below.
-                var temp = $"{deviceId}${exchangeQueueType}${VersionCode}${iscall}${CallTimes}${data}";
-                if (!dicTestQueue.ContainsKey(temp))
+                var key = $"{deviceId}${exchangeQueueType}${VersionCode}${iscall}${CallTimes}${data}";
+                if (!exchangeQueue.ContainsKey(key))
                 {
-                    dicTestQueue.Add(temp, "");
+                    exchangeQueue.Add(key, "");
                 }
 
                 // Only one drain task runs at a time: the first caller starts it and later callers
                 // just add keys for it to pick up. The flag, like the dictionary, is only used
-                // under Lock1.
+                // under exchangeQueueLock.
                 startTask = isAddTask;
                 isAddTask = false;
             }
@@ -888,37 +888,37 @@ namespace NORTATRO.HWG.Server.CallInterface
                         // starts a new task.
                         while (true)
                         {
-                            string dataTemp;
-                            lock (Lock1)
+                            string key;
+                            lock (exchangeQueueLock)
                             {
-                                if (dicTestQueue.Count == 0) { isAddTask = true; break; }
-                                dataTemp = dicTestQueue.First().Key;
+                                if (exchangeQueue.Count == 0) { isAddTask = true; break; }
+                                key = exchangeQueue.First().Key;
                             }
                             // Split yields six parts only when data holds no '$'. Any extra '$'
-                            // leaves the tail of data out of tempArr[5].
-                            var tempArr = dataTemp.Split('$');
-                            var deviceIdTemp = tempArr[0];
-                            var exchangeQueueTypeTemp = int.Parse(tempArr[1]);
-                            var VersionCodeTemp = int.Parse(tempArr[2]);
-                            var iscallTemp = int.Parse(tempArr[3]);
-                            var CallTimesTemp = int.Parse(tempArr[4]);
-                            var dataTempDispose = tempArr[5];
+                            // leaves the tail of data out of fields[5].
+                            var fields = key.Split('$');
+                            var deviceIdTemp = fields[0];
+                            var exchangeQueueTypeTemp = int.Parse(fields[1]);
+                            var VersionCodeTemp = int.Parse(fields[2]);
+                            var iscallTemp = int.Parse(fields[3]);
+                            var CallTimesTemp = int.Parse(fields[4]);
+                            var dataTemp = fields[5];
 
                             try
                             {
-                                ser.SendExchangeQueueType(deviceIdTemp, exchangeQueueTypeTemp, VersionCodeTemp, iscallTemp, CallTimesTemp, dataTempDispose);
-                                Log.Debug("SendExchangeQueueType()推送数据,dataTemp:" + dataTempDispose);
+                                ser.SendExchangeQueueType(deviceIdTemp, exchangeQueueTypeTemp, VersionCodeTemp, iscallTemp, CallTimesTemp, dataTemp);
+                                Log.Debug("SendExchangeQueueType()推送数据,dataTemp:" + dataTemp);
                             }
                             catch (Exception ex)
                             {
                                 // A failed send is logged and only its own key is dropped, so the
                                 // commands queued for other devices are still sent.
-                                Log.Error("SendExchangeQueueType()推送失败,deviceId:" + deviceIdTemp + ",dataTemp:" + dataTempDispose + "," + ex.ToString());
+                                Log.Error("SendExchangeQueueType()推送失败,deviceId:" + deviceIdTemp + ",dataTemp:" + dataTemp + "," + ex.ToString());
                             }
-                            lock (Lock1)
+                            lock (exchangeQueueLock)
                             {
                                 // The key is removed only after the send returns.
-                                dicTestQueue.Remove(dataTemp);
+                                exchangeQueue.Remove(key);
                             }
 
                         }
@@ -927,9 +927,9 @@ namespace NORTATRO.HWG.Server.CallInterface
                     {
                         // Any other failure clears every pending key and lets the next call start
                         // a new drain task.
-                        lock (Lock1)
+                        lock (exchangeQueueLock)
                         {
-                            dicTestQueue.Clear();
+                            exchangeQueue.Clear();
                             isAddTask = true;
                         }
                     }

@@ -229,7 +229,7 @@ namespace NORTATRO.HWG.Server.CallInterface.Tests
         {
             CallBLL bll = new CallBLL();
             // Holding the queue's lock keeps the first request waiting while the others arrive.
-            object queueLock = typeof(CallBLL).GetField("Lock1", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            object queueLock = typeof(CallBLL).GetField("exchangeQueueLock", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             lock (queueLock)
             {
                 bll.HwgSendExchangeQueueType("T1", 2, 1, 1, 3, "x");
