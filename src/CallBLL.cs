@@ -48,7 +48,6 @@ namespace NORTATRO.HWG.Server.CallInterface
             int ipType = (opType == OperationType.SETCALL) ? 2 : 1;
             try
             {              
-                TerminalDAL termdal = new TerminalDAL();
                 CallTerminal callterm = new CallTerminal();
                 // Surgery departments look up terminals by device code "1,3" for calls, while
                 // PreCall uses "2,3". Other departments take every terminal in the room.
@@ -229,7 +228,6 @@ namespace NORTATRO.HWG.Server.CallInterface
             List<CallOrderJson> com = new List<CallOrderJson>();
             try
             {
-                TerminalDAL termdal = new TerminalDAL();               
                 CallTerminal callterm = new CallTerminal();
                 if (Config.SurgerySetup(queue.DepartmentID))
                 {
@@ -313,13 +311,10 @@ namespace NORTATRO.HWG.Server.CallInterface
             try
             {
                 List<Terminal> terminals = new List<Terminal>();
-                var IsHaveHWG = new CallBLL();
                 //发送呼叫
                 List<CallOrderJson> com = new List<CallOrderJson>();
                 if (voicePlaybackModel.IsNurseCall == 1)
                 {
-                    List<string> rmCallText = new List<string>();
-
                     MNurseDAL mnurseDal = new MNurseDAL();
                     List<MNurse> mNurses = mnurseDal.GetByNurseId(voicePlaybackModel.CallNurseID);//根据nurseID查看科室列表
                     //循环科室列表，拿到呼叫终端
@@ -392,7 +387,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                     }
                 }
 
-                IsHaveHWG.ProcessCall(com);
+                ProcessCall(com);
             }
             catch (Exception ex)
             {
@@ -671,7 +666,6 @@ namespace NORTATRO.HWG.Server.CallInterface
                 var roomDutyInfo = emdal.GetDepListBId(queue.CallDoctorID, queue.DepartmentID);
             //根据呼叫诊室id查询诊室信息
                 Room room = roomdal.GetByRoomId(queue.CallRoomID);
-                string roomJson = new JsonHelper().GetJSON<Room>(room);
                 if (roomDutyInfo != null)
                 {
                     callQueue.DeptId = roomDutyInfo.DepartmentID;
@@ -712,7 +706,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                 {
                     #region 呼叫播报模式为直接读出content内容
                     //呼叫时才设置 呼叫续呼标记
-                    callQueue.CallWithNext = Config.IsRemindNext(queue.DepartmentID) == 1 ? true : false;
+                    callQueue.CallWithNext = Config.IsRemindNext(queue.DepartmentID) == 1;
 
                     //匿名处理姓名
                     callQueue.HideName = Config.IsHideName(queue.DepartmentID);

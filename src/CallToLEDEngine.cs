@@ -31,7 +31,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                 List<string> LEDEngineIps = new List<string>(Config.LEDEngineIp("").Split(','));
                 for (int i = 0; i < LEDEngineDeviceIds.Count(); i++)
                 {
-                    LEDRoomInfo callInfoPar = GetRoomCallInfo(callRoom, callInfo, LEDEngineDeviceIds[i].ToString(), LEDEngineIps[i].ToString(), Callflag);
+                    LEDRoomInfo callInfoPar = GetRoomCallInfo(callRoom, callInfo, LEDEngineDeviceIds[i], LEDEngineIps[i], Callflag);
                     JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
                     string callJson = jsSerializer.Serialize(callInfoPar);
                     // Each engine is sent to in the background and the method does not wait, so

@@ -16,10 +16,5 @@ namespace NORTATRO.HWG.Server.Common
         {
             return new JavaScriptSerializer().Serialize(obj);
         }
-
-        public string GetJSON<T>(T obj)
-        {
-            return SerializeObject(obj);
-        }
     }
 }
