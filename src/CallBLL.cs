@@ -64,8 +64,8 @@ namespace NORTATRO.HWG.Server.CallInterface
                 if (callterm.RoomTerminals.Count() == 0 && callterm.GeneralTerminals.Count() == 0)
                 {
                     //确保仅led触发呼叫时，也能记录呼叫日志
-                    RoomDAL room = new RoomDAL();
-                    Room roomInfo = room.GetByCallRoomId(queue.CallRoomID);
+                    RoomDAL roomDal = new RoomDAL();
+                    Room roomInfo = roomDal.GetByCallRoomId(queue.CallRoomID);
                     CallInterfaceHelpModel.CallQueueInfo callQueueInfo = GetRoomCallInfo(queue, opType, IsOpenRoom);
                     CallToLEDEngine callLed = new CallToLEDEngine();
                     if (Config.IsCallLEDEngine() == 1)
@@ -490,14 +490,14 @@ namespace NORTATRO.HWG.Server.CallInterface
                 TerminalDAL termdal = new TerminalDAL();
                 foreach (Terminal term in termdal.GetTerminalByRoomID(RoomId))
                 {
-                    var rsponse = JsonHelper.DeserializeObject<ResponseModel>(ser.FindSyncMedicalPlayersByDeviceId(term.DeviceId));
-                    if (Convert.ToBoolean(rsponse.First))
+                    var response = JsonHelper.DeserializeObject<ResponseModel>(ser.FindSyncMedicalPlayersByDeviceId(term.DeviceId));
+                    if (Convert.ToBoolean(response.First))
                     {
                         //去重
-                        if (terminal.Where(a => a.DeviceId == rsponse.Second.ToString()).ToList().Count() == 0)
+                        if (terminal.Where(a => a.DeviceId == response.Second.ToString()).ToList().Count() == 0)
                         {
                             // A paired ID with no terminal record is left out.
-                            Terminal linked = termdal.GetTerminalByDeviceID(rsponse.Second.ToString());
+                            Terminal linked = termdal.GetTerminalByDeviceID(response.Second.ToString());
                             if (linked != null) terminal.Add(linked);
                         }
                     }
@@ -538,12 +538,12 @@ namespace NORTATRO.HWG.Server.CallInterface
                     }
                     else
                     {
-                        Terminal termOldMsg = termdal.GetTerminalByDeviceID(term.DeviceId);
+                        Terminal ownTerminal = termdal.GetTerminalByDeviceID(term.DeviceId);
                         // Paired and unpaired devices are added only if a terminal record exists
                         // for them.
-                        if (termOldMsg != null)
+                        if (ownTerminal != null)
                         {
-                            Terminals.Add(termOldMsg);
+                            Terminals.Add(ownTerminal);
                         }
 
                     }
@@ -567,8 +567,8 @@ namespace NORTATRO.HWG.Server.CallInterface
             SurgeryModel callQueue = new SurgeryModel();
 
             /*新增sqlserver中获取手术排班信息*/
-            OperationScheduleDAL Optype = new OperationScheduleDAL();
-            OperationSchedule op = Optype.GetPatiBySerialNumber(queue.SerialNumber);
+            OperationScheduleDAL scheduleDal = new OperationScheduleDAL();
+            OperationSchedule op = scheduleDal.GetPatiBySerialNumber(queue.SerialNumber);
             // If no surgery schedule matches the serial number, only the room, doctor and call
             // text or state are filled in.
             if (op != null)
@@ -833,7 +833,7 @@ namespace NORTATRO.HWG.Server.CallInterface
         }
         #endregion
 
-        #region AndroidReadylnfection
+        #region Android terminal sending
 
         private static Dictionary<string, string> exchangeQueue = new Dictionary<string, string>();
         private static object exchangeQueueLock = new object();
@@ -943,7 +943,7 @@ namespace NORTATRO.HWG.Server.CallInterface
             if (Config.NewCallMechanism())
             {
                 JsonHelper jsonHelper = new JsonHelper();
-                string callv8version = string.Empty;
+                string currentDeviceId = string.Empty;
                 try
                 {
                     // Commands are sent in CallOrder order, then CallTime order, so a device gets
@@ -987,7 +987,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                         };
                         // The device ID is stored before the send so the error log below can name
                         // the device that failed.
-                        callv8version = item.CallJson1;
+                        currentDeviceId = item.CallJson1;
                         CallSocket.SendCallMessage(item.CallJson1, jsonHelper.SerializeObject(netMQMsg));
                     }
                 }
@@ -995,7 +995,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                 {
                     // One failure stops the loop, so the commands after it in this batch are not
                     // sent, and the error is only logged and not raised.
-                    Log.Error("安卓新呼叫机制NetMQ消息发送异常：ProcessCall()方法出错，主题（设备ID）=" + callv8version + "，" + ex.ToString());
+                    Log.Error("安卓新呼叫机制NetMQ消息发送异常：ProcessCall()方法出错，主题（设备ID）=" + currentDeviceId + "，" + ex.ToString());
                 }
 
             }

@@ -27,7 +27,7 @@ namespace NORTATRO.HWG.Server.CallInterface
             {
                 // Device IDs and engine IPs are paired by position, so both settings need the same
                 // number of comma-separated entries; fewer IPs throws and the method returns "".
-                List<string> LEDEngineDeviceIds = new List<string>(Config.LEDEngineDviceId("").Split(','));
+                List<string> LEDEngineDeviceIds = new List<string>(Config.LEDEngineDeviceId("").Split(','));
                 List<string> LEDEngineIps = new List<string>(Config.LEDEngineIp("").Split(','));
                 for (int i = 0; i < LEDEngineDeviceIds.Count(); i++)
                 {
@@ -67,7 +67,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                 ledInfo.content = callInfo.CallPati == null ? "\n" : callInfo.CallPati.PatiName == null ? "\n" : callInfo.CallPati.PatiName;
             }
             areas.Add(ledInfo);
-            LEDEngineModel ledInfo1 = new LEDEngineModel();
+            LEDEngineModel waitListInfo = new LEDEngineModel();
             string waitpati = "";
             // Every waiting name is followed by a full-width comma, including the last one.
             if (callInfo.WaitPati != null && callInfo.WaitPati.Count() > 0)
@@ -77,11 +77,11 @@ namespace NORTATRO.HWG.Server.CallInterface
                     waitpati += patiName.PatiName + "，";
                 }
             }
-            ledInfo1.name = callRoom.LEDRoomNo + "_WaitList";
+            waitListInfo.name = callRoom.LEDRoomNo + "_WaitList";
             // An empty area gets "\n" rather than an empty string, matching the other empty fields
             // sent to the engine.
-            ledInfo1.content = String.IsNullOrEmpty(waitpati) ? "\n" : waitpati;
-            areas.Add(ledInfo1);
+            waitListInfo.content = String.IsNullOrEmpty(waitpati) ? "\n" : waitpati;
+            areas.Add(waitListInfo);
 
             lEDRoomInfo.ledengine = Ip;
             lEDRoomInfo.deviceId = deviceId;

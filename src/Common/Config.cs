@@ -57,7 +57,7 @@ namespace NORTATRO.HWG.Server.Common
         public static string ImageServerURL() { return Get("ImageServerURL"); }
 
         public static int IsCallLEDEngine() { return GetInt("IsCallLEDEngine"); }
-        public static string LEDEngineDviceId(string deptId) { return Get("LEDEngineDviceId", deptId); }
+        public static string LEDEngineDeviceId(string deptId) { return Get("LEDEngineDviceId", deptId); }
         public static string LEDEngineIp(string deptId) { return Get("LEDEngineIp", deptId); }
         public static int IsHideName(string deptId) { return GetInt("IsHideName", deptId); }
         public static bool SurgerySetup(string deptId) { return GetBool("SurgerySetup", deptId); }
