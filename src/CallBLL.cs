@@ -578,7 +578,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                 callQueue.bed = op.Bed;
                 callQueue.name = op.PatientName;
                 callQueue.sex = op.Gender;
-                callQueue.operation = op.OpeartionName;
+                callQueue.operation = op.OperationName;
                 //最多4名医生
                 callQueue.operationdoc = op.Operator;
                 callQueue.ops1 = op.Ops1;

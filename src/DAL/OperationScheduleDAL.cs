@@ -23,7 +23,7 @@ namespace NORTATRO.HWG.Server.DAL
                     PatientName = r["patientname"] as string,
                     Gender = r["gender"] as string,
                     Age = r["age"] as string,
-                    OpeartionName = r["operationname"] as string,
+                    OperationName = r["operationname"] as string,
                     Operator = r["operator"] as string,
                     Ops1 = r["ops1"] as string,
                     Ops2 = r["ops2"] as string,

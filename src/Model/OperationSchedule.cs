@@ -12,7 +12,7 @@ namespace NORTATRO.HWG.Model
         public string PatientName { get; set; }
         public string Gender { get; set; }
         public string Age { get; set; }
-        public string OpeartionName { get; set; }
+        public string OperationName { get; set; }
         public string Operator { get; set; }
         public string Ops1 { get; set; }
         public string Ops2 { get; set; }
