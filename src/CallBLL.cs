@@ -175,7 +175,7 @@ namespace NORTATRO.HWG.Server.CallInterface
                         }
                         com.Add(new CallOrderJson(callterm.GeneralTerminals[0].DeviceId, viewType, "1", isrmCall.ToString(), rmCallCount.ToString(), QueueInfo, room1.LEDRoomNo, ipType));
                     }
-                    //从屏关联综呼终端：当前的GeneralTerminals实际为呼叫从屏，text字段为从屏关联的综合呼终端ID使用时根据从屏ID查询text字段则为综呼终端ID  ADD 8.6.5
+                    //从屏关联综呼终端：当前的terminal2实际为呼叫从屏，text字段为从屏关联的综合呼终端ID使用时根据从屏ID查询text字段则为综呼终端ID  ADD 8.6.5
                     else
                     {
                         // When no general screen is linked, room screens with device code "2" act
